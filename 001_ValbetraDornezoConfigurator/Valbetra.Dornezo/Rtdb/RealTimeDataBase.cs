@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Linq;
+using Ektos.Communication.Modbus;
+using Ektos.Communication.Modbus.DataTypes;
+
+namespace Valbetra.Dornezo.Rtdb
+{
+    /// <summary>The unit's parameters as last read from it, one row each, in address order.</summary>
+    public class RealTimeDataBase
+    {
+        private readonly Dictionary<ParameterNames, RtdbRow> rows;
+        private readonly ushort firstAddress;
+        private readonly int registerCount;
+
+        public RealTimeDataBase(RtdbConstStorage storage)
+        {
+            rows = storage.Parameters.OrderBy(p => p.Address).ToDictionary(p => p.Name, p => new RtdbRow(p));
+            firstAddress = (ushort)storage.Parameters.Min(p => p.Address);
+            registerCount = storage.Parameters.Max(p => p.Address) + 2 - firstAddress;
+        }
+
+        public IRtdbRow this[ParameterNames name]
+        {
+            get { return rows[name]; }
+        }
+
+        public IEnumerable<IRtdbRow> GetBuffer()
+        {
+            return rows.Values;
+        }
+
+        /// <summary>Reads every row from the unit; rows whose value changed raise Changed.</summary>
+        public void Read(ModbusTcpClient client)
+        {
+            var words = client.ReadHoldingRegisters(firstAddress, registerCount);
+            foreach (var row in rows.Values)
+            {
+                var offset = row.Config.Address - firstAddress;
+                row.Update(new RawData(words[offset], words[offset + 1]));
+            }
+        }
+
+        /// <summary>Writes the values to the unit; the rows show them after the next read.</summary>
+        public void Write(ModbusTcpClient client, IEnumerable<ParameterRawData> data)
+        {
+            foreach (var parameter in data)
+            {
+                client.WriteMultipleRegisters((ushort)rows[parameter.Name].Config.Address, parameter.Value.Words);
+            }
+        }
+
+        /// <summary>Takes the values as the rows' own, as when no unit is there to read them from.</summary>
+        public void Update(IEnumerable<ParameterRawData> data)
+        {
+            foreach (var parameter in data)
+            {
+                rows[parameter.Name].Update(parameter.Value);
+            }
+        }
+
+        /// <summary>Forgets every row's value, so the next read raises Changed for all of them.</summary>
+        public void Forget()
+        {
+            foreach (var row in rows.Values)
+            {
+                row.Forget();
+            }
+        }
+    }
+}
