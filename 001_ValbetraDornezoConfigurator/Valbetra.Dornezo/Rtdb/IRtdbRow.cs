@@ -42,17 +42,16 @@ namespace Valbetra.Dornezo.Rtdb
             }
 
             Value = value;
+            RaiseChanged();
+        }
+
+        internal void RaiseChanged()
+        {
             var handler = Changed;
             if (handler != null)
             {
                 handler(this);
             }
-        }
-
-        /// <summary>Forgets the value without notice, so the next update raises Changed.</summary>
-        internal void Forget()
-        {
-            Value = null;
         }
     }
 }

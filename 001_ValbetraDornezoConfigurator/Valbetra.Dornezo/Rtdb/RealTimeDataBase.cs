@@ -58,12 +58,12 @@ namespace Valbetra.Dornezo.Rtdb
             }
         }
 
-        /// <summary>Forgets every row's value, so the next read raises Changed for all of them.</summary>
-        public void Forget()
+        /// <summary>Raises Changed for every row that holds a value, so that what shows it shows it again.</summary>
+        public void Refresh()
         {
-            foreach (var row in rows.Values)
+            foreach (var row in rows.Values.Where(r => r.Value != null))
             {
-                row.Forget();
+                row.RaiseChanged();
             }
         }
     }

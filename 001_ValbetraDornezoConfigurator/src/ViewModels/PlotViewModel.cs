@@ -1,9 +1,8 @@
 using Valbetra.Dornezo.Configurator.Properties;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Utils;
-using Valbetra.Dornezo.Rtdb.Commands;
 using Valbetra.Dornezo.Rtdb.Logs;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,7 @@ using Valbetra.Dornezo.Configurator.View;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Threading;
 using System.Windows.Threading;
 using System.Linq;
@@ -226,7 +226,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             {
                                 foreach (Match curmatch in matches)
                                 {
-                                    strmaxversion = curmatch.Value.ToString().Substring(17);
+                                    strmaxversion = curmatch.Value.ToString().Substring(26);
                                     uint version = uint.Parse(strmaxversion.Replace(".", ""), System.Globalization.NumberStyles.HexNumber);
                                     if (version > uintmaxversion)
                                         uintmaxversion = version;

@@ -17,8 +17,8 @@ using Valbetra.Dornezo.Configurator.Properties;
 using Valbetra.Dornezo.Configurator.View;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
-using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using GalaSoft.MvvmLight.CommandWpf;
+using Unity;
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {
     [Localizable(true)]

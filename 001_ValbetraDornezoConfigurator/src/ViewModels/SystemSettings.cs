@@ -9,7 +9,7 @@ using NLog;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Valbetra.Dornezo.Configurator.Properties;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Valbetra.Dornezo.Configurator.Localization;
 
 namespace Valbetra.Dornezo.Configurator.View.Controls
 {
