@@ -34,15 +34,16 @@ namespace Valbetra.Dornezo.Rtdb
 
         public event Action<IRtdbRow> Changed;
 
-        internal void Update(RawData value)
+        /// <summary>Takes the value; true when it differs from the one held.</summary>
+        internal bool Set(RawData value)
         {
             if (Value != null && RtdbDataConverter.ToUInt(Value) == RtdbDataConverter.ToUInt(value))
             {
-                return;
+                return false;
             }
 
             Value = value;
-            RaiseChanged();
+            return true;
         }
 
         internal void RaiseChanged()

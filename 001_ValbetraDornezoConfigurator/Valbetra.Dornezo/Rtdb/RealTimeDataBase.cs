@@ -29,15 +29,15 @@ namespace Valbetra.Dornezo.Rtdb
             return rows.Values;
         }
 
-        /// <summary>Reads every row from the unit; rows whose value changed raise Changed.</summary>
+        /// <summary>Reads every row from the unit, as Update takes them.</summary>
         public void Read(ModbusTcpClient client)
         {
             var words = client.ReadHoldingRegisters(firstAddress, registerCount);
-            foreach (var row in rows.Values)
+            Update(rows.Values.Select(row =>
             {
                 var offset = row.Config.Address - firstAddress;
-                row.Update(new RawData(words[offset], words[offset + 1]));
-            }
+                return new ParameterRawData(row.Name, new RawData(words[offset], words[offset + 1]));
+            }));
         }
 
         /// <summary>Writes the values to the unit; the rows show them after the next read.</summary>
@@ -49,12 +49,25 @@ namespace Valbetra.Dornezo.Rtdb
             }
         }
 
-        /// <summary>Takes the values as the rows' own, as when no unit is there to read them from.</summary>
+        /// <summary>
+        /// Takes the values as the rows' own, then raises Changed for the rows whose value changed,
+        /// so that what listens finds every row of the update in place.
+        /// </summary>
         public void Update(IEnumerable<ParameterRawData> data)
         {
+            var changed = new List<RtdbRow>();
             foreach (var parameter in data)
             {
-                rows[parameter.Name].Update(parameter.Value);
+                var row = rows[parameter.Name];
+                if (row.Set(parameter.Value))
+                {
+                    changed.Add(row);
+                }
+            }
+
+            foreach (var row in changed)
+            {
+                row.RaiseChanged();
             }
         }
 
