@@ -164,13 +164,24 @@ namespace Valbetra.Dornezo.Configurator.Models
             plot.IsReading = false;
         }
 
-        /// <summary>While the plot watches, adds a row a second: the unit's values, or random ones in demo mode.</summary>
+        /// <summary>
+        /// While the plot watches, adds a row a second: the unit's values while it is connected, or
+        /// random ones in demo mode.
+        /// </summary>
         private async void Watch()
         {
             var plot = configurator.Plot;
             while (plot.IsMonitoring)
             {
-                plot.Chart.Add(mode == AppWorkMode.Demo ? ChartDataFactory.CreateRandomData() : LiveRow());
+                if (mode == AppWorkMode.Demo)
+                {
+                    plot.Chart.Add(ChartDataFactory.CreateRandomData());
+                }
+                else if (information.IsConnected)
+                {
+                    plot.Chart.Add(LiveRow());
+                }
+
                 await Task.Delay(PollMilliseconds);
             }
         }
