@@ -12,7 +12,7 @@ namespace Valbetra.Dornezo.Configurator.View
         void Show();
     }
 
-    /// <summary>The configurator window; its clock shows the time of day.</summary>
+    /// <summary>The configurator window, the program's main window once the splash closes; its clock shows the time of day.</summary>
     public partial class ConfiguratorView : Window, IConfiguratorView
     {
         private readonly DispatcherTimer clockTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
@@ -20,6 +20,7 @@ namespace Valbetra.Dornezo.Configurator.View
         public ConfiguratorView()
         {
             InitializeComponent();
+            Application.Current.MainWindow = this;
             clockTimer.Tick += (sender, e) => clock.Update(DateTime.Now.TimeOfDay);
             clockTimer.Start();
         }

@@ -23,7 +23,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
     /// <summary>The customer's defaults and limits, from CustomerSettings.xml.</summary>
     public class CustomerSettings
     {
-        /// <summary>0: a page's reset restores the unit's base defaults; 1: the customer's values below.</summary>
+        /// <summary>How the pages reset (see their OnReset); 1 takes the customer's values below.</summary>
         public int TypeReset { get; set; }
 
         /// <summary>The password that opens the service role.</summary>

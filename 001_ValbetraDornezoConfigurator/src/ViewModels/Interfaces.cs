@@ -49,7 +49,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         event Action WatchChanged;
 
-        bool IsReading { get; set; }
+        bool IsReading { set; }
 
         bool IsMonitoring { get; }
 
