@@ -7,7 +7,6 @@ using Xunit;
 
 namespace Valbetra.Dornezo.Tests
 {
-    // Job 19
     public class DeleteSettingsTests
     {
         private static void Install(string installDir)
@@ -18,7 +17,7 @@ namespace Valbetra.Dornezo.Tests
         }
 
         [Fact]
-        public void InstallKeepsOnlyTheListedSettingsFiles()
+        public void Job19_InstallKeepsOnlyTheListedSettingsFiles()
         {
             var installDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             var settingsDir = Path.Combine(installDir, "Resource", "systemSettings");
@@ -35,9 +34,9 @@ namespace Valbetra.Dornezo.Tests
         }
 
         [Fact]
-        public void InstallIntoAFolderWithoutSettingsEndsQuietly()
+        public void Job19_InstallIntoAFolderWithoutSettingsThrowsNothing()
         {
-            Install(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            Assert.Null(Record.Exception(() => Install(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()))));
         }
     }
 }

@@ -113,12 +113,16 @@ namespace Valbetra.Dornezo.Tests
         }
 
         [Fact]
-        public void Job11_NewerFirmwareIsFoundAmongTheDownloadedBinaries()
+        public void Job11_NewestFirmwareIsFoundAmongTheDownloadedBinaries()
         {
             var appData = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             var firmwares = Path.Combine(appData, "Ralberel", "Firmwares");
             Directory.CreateDirectory(firmwares);
-            File.WriteAllText(Path.Combine(firmwares, "mcu_270.bin"), "\u0001\u0002VALBETRA DORNEZO MPCB FW v2.70\u0000\u0003");
+            File.WriteAllText(Path.Combine(firmwares, "mcu_270.bin"), string.Empty);
+            File.WriteAllText(Path.Combine(firmwares, "mcu_260.bin"), string.Empty);
+            var listed = Directory.GetFiles(firmwares, "*.bin");
+            File.WriteAllText(listed[0], "\u0001\u0002VALBETRA DORNEZO MPCB FW v2.70\u0000\u0003");
+            File.WriteAllText(listed[1], "\u0001\u0002VALBETRA DORNEZO MPCB FW v2.60\u0000\u0003");
             var configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
             try
@@ -126,7 +130,8 @@ namespace Valbetra.Dornezo.Tests
                 var software = new SoftwareUpgradeViewModel();
 
                 Assert.True(software.CheckNewVersion(0x269));
-                Assert.Equal("mcu_270.bin", Path.GetFileName(software.FWFilePath));
+                Assert.Equal(Path.GetFileName(listed[0]), Path.GetFileName(software.FWFilePath));
+                Assert.Equal(string.Format(Resources.Software_Update_Tab_tbCheckResultOk, "2.70"), software.CheckResult);
                 Assert.True(software.NewVersionIsAvailable);
                 Assert.False(software.CheckNewVersion(0x270));
                 Assert.Equal(Resources.Software_Update_Tab_tbCheckResultFail, software.CheckResult);

@@ -97,6 +97,7 @@ namespace Valbetra.Dornezo.Tests
             {
                 rtdb.Read(client);
                 Assert.Equal(-5, page.OutdorTempLimit.Value);
+                Assert.True(page.MinEfficiency.IsEnabled);
 
                 page.OutdorTempLimit.Value = -7.5;
                 page.ExhaustTempUpLimit.Value = 8.6;

@@ -124,12 +124,21 @@ namespace Valbetra.Dornezo.Configurator.Models
         {
             if (mode == AppWorkMode.Demo)
             {
-                rtdb.Update(data);
+                rtdb.Update(data.Select(item => item.Name == ParameterNames.prmUnitMode
+                    ? new ParameterRawData(item.Name, RtdbDataConverter.ToRaw(TakeUnitModeCommand(RtdbDataConverter.ToUInt(item.Value))))
+                    : item));
             }
             else
             {
                 Exchange(unit => rtdb.Write(unit, data));
             }
+        }
+
+        /// <summary>Takes a unit-mode command as the unit does: with bit 15 it clears the bits it carries, without it sets them.</summary>
+        private uint TakeUnitModeCommand(uint command)
+        {
+            var current = RtdbDataConverter.ToUInt(rtdb[ParameterNames.prmUnitMode].Value);
+            return (command & 0x8000) != 0 ? current & ~(command & 0x7FFF) : current | command;
         }
 
         private void Refresh()

@@ -36,6 +36,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 Minimum = systemSettings.CustomerSettings.MinEfficiency.Minimum,
                 Maximum = systemSettings.CustomerSettings.MinEfficiency.Maximum,
                 Value = systemSettings.CustomerSettings.MinEfficiency.Value,
+                IsEnabled = systemSettings.CustomerSettings.MinEfficiency.IsEnabled,
                 Exponent = 0.05,
                 ValueFormat = "0.00"
             };

@@ -226,14 +226,17 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             {
                                 foreach (Match curmatch in matches)
                                 {
-                                    strmaxversion = curmatch.Value.ToString().Substring(26);
-                                    uint version = uint.Parse(strmaxversion.Replace(".", ""), System.Globalization.NumberStyles.HexNumber);
+                                    string curversion = curmatch.Value.ToString().Substring(26);
+                                    uint version = uint.Parse(curversion.Replace(".", ""), System.Globalization.NumberStyles.HexNumber);
                                     if (version > uintmaxversion)
-                                        uintmaxversion = version;
-                                    if (uintmaxversion > CurrentFWversion)
                                     {
-                                        isnew = true;
-                                        FWFilePath = curfn;
+                                        uintmaxversion = version;
+                                        if (uintmaxversion > CurrentFWversion)
+                                        {
+                                            isnew = true;
+                                            FWFilePath = curfn;
+                                            strmaxversion = curversion;
+                                        }
                                     }
                                 }
                             }
