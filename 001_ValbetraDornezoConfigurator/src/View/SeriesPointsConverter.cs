@@ -24,19 +24,21 @@ namespace Valbetra.Dornezo.Configurator.View
             var rows = ((IEnumerable<CharNormalDataModel>)values[1]).ToList();
             var width = (double)values[3];
             var height = (double)values[4];
-            var onAxis = ((IEnumerable<DataSeriesViewModel>)values[5]).Where(s => s.Axis == series.Axis).ToList();
-            var points = rows.Select((row, index) => new { row, index })
+            var shown = rows.Select((row, index) => new { row, index })
                 .Where(p => p.row.TimeStampValue != DateTime.MinValue)
-                .Select(p => new { x = p.index, y = Value(series, p.row), axis = onAxis.Select(s => Value(s, p.row)).ToList() })
                 .ToList();
-            if (points.Count == 0)
+            if (shown.Count == 0)
             {
                 return new PointCollection();
             }
 
             var labels = series.Axis.Labels;
-            var minimum = labels != null ? labels.Min(l => l.Value) - 1 : points.Min(p => p.axis.Min());
-            var maximum = labels != null ? labels.Max(l => l.Value) + 1 : points.Max(p => p.axis.Max());
+            var spanned = labels != null
+                ? labels.Select(l => l.Value).ToList()
+                : ((IEnumerable<DataSeriesViewModel>)values[5]).Where(s => s.Axis == series.Axis).SelectMany(s => shown.Select(p => Value(s, p.row))).ToList();
+            var margin = labels != null ? 1 : 0;
+            var minimum = spanned.Min() - margin;
+            var maximum = spanned.Max() + margin;
             if (maximum <= minimum)
             {
                 minimum -= 1;
@@ -44,7 +46,7 @@ namespace Valbetra.Dornezo.Configurator.View
             }
 
             var step = width / Math.Max(1, rows.Count - 1);
-            return new PointCollection(points.Select(p => new Point(p.x * step, height - (p.y - minimum) / (maximum - minimum) * height)));
+            return new PointCollection(shown.Select(p => new Point(p.index * step, height - (Value(series, p.row) - minimum) / (maximum - minimum) * height)));
         }
 
         private static double Value(DataSeriesViewModel series, CharNormalDataModel row)
