@@ -222,6 +222,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     System.Windows.Forms.Application.Restart();
                     System.Windows.Application.Current.Shutdown();
                 }
+                else
+                    Thread.CurrentThread.CurrentUICulture = new CultureInfo(curLang);
             }
         }
 
@@ -242,6 +244,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                         System.Windows.Forms.Application.Restart();
                         System.Windows.Application.Current.Shutdown();
                     }
+                    else
+                        Thread.CurrentThread.CurrentUICulture = new CultureInfo(curLang);
                 }
             }
         }
@@ -295,6 +299,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             }
             catch (Exception)
             {
+                MessageBox.Show("Update failed. We recommend that you update manually.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             try
@@ -315,6 +320,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             }
             catch (Exception)
             {
+                MessageBox.Show("Update failed. We recommend that you update manually.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         public int ProgresValue

@@ -114,13 +114,13 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         }
 
         /// <summary>
-        /// Runs after DoWork ends, including when it throws. The dialog reflects only ResultUpadte,
-        /// the outcome of CopyBinary, not the settings import. The lines below undo what the click
-        /// and DoWork set at the start.
+        /// Runs after DoWork ends, including when it throws. The dialog reports success only when
+        /// CopyBinary succeeded and DoWork ended without an error. The lines below undo what the
+        /// click and DoWork set at the start.
         /// </summary>
         private void MainworkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (ResultUpadte)
+            if (ResultUpadte && e.Error == null)
                 System.Windows.MessageBox.Show(Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_UpdateOK, Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_Title);
             else
                 System.Windows.MessageBox.Show(Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_UpdateError, Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_Title);
@@ -184,13 +184,15 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                         // Returns null once the drive is gone. If the drive is still present after
                         // 80 s, it returns that drive and the loop below repeats.
                         pDriveInfo = WaitDriveOff(true);
-                        this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { FWDisconnectUSB.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_DisconnectedUSB; }));
+                        if (pDriveInfo == null)
+                            this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { FWDisconnectUSB.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_DisconnectedUSB; }));
                         //Step5 power Off
                         this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { SetStepView(FirmwareUpdateSteps.PowerOff); }));
                         // Blocks the worker until the technician confirms. The throwaway topmost
                         // owner keeps the box in front, since it is shown from the worker thread
-                        // with no window of its own.
-                        System.Windows.Forms.MessageBox.Show(new Form() {  TopMost = true},  Valbetra.Dornezo.Configurator.Properties.Resources.FirmwareUpdate_Message_AfterPowerOn, Valbetra.Dornezo.Configurator.Properties.Resources.FirmwareUpdate_Message_Title_AfterPowerOn, MessageBoxButtons.OK);
+                        // with no window of its own; it is disposed once the box closes.
+                        using (var owner = new Form() {  TopMost = true})
+                            System.Windows.Forms.MessageBox.Show(owner,  Valbetra.Dornezo.Configurator.Properties.Resources.FirmwareUpdate_Message_AfterPowerOn, Valbetra.Dornezo.Configurator.Properties.Resources.FirmwareUpdate_Message_Title_AfterPowerOn, MessageBoxButtons.OK);
                         while (this.WaitNextStep) { Thread.Sleep(500); }    //closes in timer
                         if (pDriveInfo == null)
                             break;
