@@ -105,7 +105,7 @@ namespace Valbetra.Dornezo.Tests
             var roles = new[] { "", "4711", "1234" }.Select(p =>
             {
                 password.Password = p;
-                var account = password.GetAccont();
+                var account = password.GetAccount();
                 return account == null ? null : (Role?)account.Role;
             });
 

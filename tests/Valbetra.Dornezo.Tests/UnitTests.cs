@@ -54,7 +54,7 @@ namespace Valbetra.Dornezo.Tests
         [Fact]
         public void Job6_NightModeWrittenToTheUnitComesBackSetThenClearedAndResetsToTheCustomerDefaults()
         {
-            var page = new NightModeViewModal();
+            var page = new NightModeViewModel();
             page.SetDepending(dataManager);
             using (var unit = TestProgram.StartUnit())
             using (var client = new ModbusTcpClient("127.0.0.1", unit.Port, 1000))

@@ -17,7 +17,7 @@ namespace Valbetra.Dornezo.Configurator.Models
     {
         void SetDepending(DataManager dataManager);
 
-        IEnumerable<ParameterNames> GetDependending();
+        IEnumerable<ParameterNames> GetDepending();
     }
 
     /// <summary>A part whose values are written to the unit.</summary>

@@ -22,7 +22,7 @@ namespace Valbetra.Dornezo.Configurator.View
         private void OkClick(object sender, RoutedEventArgs e)
         {
             viewModel.Password = passwordBox.Password;
-            if (viewModel.GetAccont() != null)
+            if (viewModel.GetAccount() != null)
             {
                 DialogResult = true;
             }

@@ -51,7 +51,7 @@ namespace Valbetra.Dornezo.Configurator.View
 
         private static double Value(DataSeriesViewModel series, CharNormalDataModel row)
         {
-            return (double)typeof(CharNormalDataModel).GetProperty(series.Trand.Id.ToString().Substring(TrandPrefix.Length)).GetValue(row);
+            return (double)typeof(CharNormalDataModel).GetProperty(series.Trend.Id.ToString().Substring(TrandPrefix.Length)).GetValue(row);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -23,7 +23,7 @@ namespace Valbetra.Dornezo.Configurator.View
         private async void UpdateClick(object sender, RoutedEventArgs e)
         {
             viewModel.ShowUpdate = Visibility.Visible;
-            viewModel.ShowProgresValue = Visibility.Visible;
+            viewModel.ShowProgressValue = Visibility.Visible;
             await viewModel.DownloadNewVersion(version.Text);
         }
     }

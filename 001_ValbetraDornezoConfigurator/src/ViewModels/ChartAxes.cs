@@ -42,7 +42,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         {
             get
             {
-                return Enum.GetValues(typeof(TepmeratureErrors)).Cast<TepmeratureErrors>()
+                return Enum.GetValues(typeof(TemperatureErrors)).Cast<TemperatureErrors>()
                     .Select(error => new AxisLabels(ChartDataFactory.NormalError(error), error.ToString()))
                     .ToArray();
             }
@@ -84,14 +84,14 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
     public class DataSeriesViewModel
     {
-        public DataSeriesViewModel(AxisViewModel axis, TrandViewModel trand)
+        public DataSeriesViewModel(AxisViewModel axis, TrendViewModel trend)
         {
             Axis = axis;
-            Trand = trand;
+            Trend = trend;
         }
 
         public AxisViewModel Axis { get; }
 
-        public TrandViewModel Trand { get; }
+        public TrendViewModel Trend { get; }
     }
 }

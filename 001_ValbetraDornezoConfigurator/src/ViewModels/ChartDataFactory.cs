@@ -78,7 +78,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// Uses the enum's underlying integer as the plotted value, so reordering the enum moves
         /// points on the error axis.
         /// </summary>
-        public static double NormalError(TepmeratureErrors error)
+        public static double NormalError(TemperatureErrors error)
         {
             return Convert.ToDouble((int)error);
         }
@@ -171,9 +171,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// Plain cast with no range check; an undefined value gives an enum value with no named
         /// member.
         /// </summary>
-        public static TepmeratureErrors ConvertToTempError(UIntParam prm)
+        public static TemperatureErrors ConvertToTempError(UIntParam prm)
         {
-            return (TepmeratureErrors)(int)prm.Value;
+            return (TemperatureErrors)(int)prm.Value;
         }
 
         /// <summary>

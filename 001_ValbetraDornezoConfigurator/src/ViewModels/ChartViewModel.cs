@@ -19,7 +19,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private readonly ObservableCollection<CharNormalDataModel> graphs;
         private readonly AxisViewModel[] axes;
         private readonly DataSeriesViewModel[] series;
-        private readonly TrandViewModel[] trands;
+        private readonly TrendViewModel[] trends;
         private readonly List<CharNormalDataModel> source;
         private readonly ChartScrollViewModel scrollVm;
 
@@ -47,25 +47,25 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
             // Array order must match the CitizenId values, because the series below are indexed by
             // (int)CitizenId.
-            this.trands = new[]
+            this.trends = new[]
                           {
-                              new TrandViewModel(Resources.Plot_Hrc2TemperatureTitle, ParameterNames.RamIdxT5, ToColor(0xCCCC00), CitizenId.TrandRamIdxT5, Resources.Tool_Tip_Plot_Hrc2TemperatureTitle),
-                              new TrandViewModel(Resources.Plot_T1TemperatureTitle, ParameterNames.RamIdxT1, ToColor(0xFFCC00), CitizenId.TrandRamIdxT1),
-                              new TrandViewModel(Resources.Plot_T2TemperatureTitle, ParameterNames.RamIdxT2, ToColor(0xFF9900), CitizenId.TrandRamIdxT2),
-                              new TrandViewModel(Resources.Plot_T3TemperatureTitle, ParameterNames.RamIdxT3, ToColor(0xCC6600), CitizenId.TrandRamIdxT3),
-                              new TrandViewModel(Resources.Plot_T4TemperatureTitle, ParameterNames.RamIdxT4, ToColor(0xFF3300), CitizenId.TrandRamIdxT4),
-                              new TrandViewModel(Resources.Plot_Press1InVoltTitle, ParameterNames.HALPressIN1, ToColor(0x6600CC), CitizenId.TrandHALPressIN1),
-                              new TrandViewModel(Resources.Plot_Press2InVoltTitle, ParameterNames.HALPressIN2, ToColor(0x333399), CitizenId.TrandHALPressIN2),
-                              new TrandViewModel(Resources.Plot_Fan1TahoTitle, ParameterNames.HALTaho1, ToColor(0x3300FF), CitizenId.TrandHALTaho1),
-                              new TrandViewModel(Resources.Plot_Fan2TahoTitle, ParameterNames.HALTaho2, ToColor(0x336699), CitizenId.TrandHALTaho2),
-                              new TrandViewModel(Resources.Plot_RH3CorrectedTitle, ParameterNames.HACRh3Corrected, ToColor(0x999900), CitizenId.TrandRamIdxRh3Corrected),
-                              new TrandViewModel(Resources.Plot_VOC, ParameterNames.HACVOC_Val, ToColor(0x666666), CitizenId.TrandVOC),
-                              new TrandViewModel(Resources.Plot_HAC_CO2Tltle, ParameterNames.HAC_CO2_Val, ToColor(0x000000), CitizenId.TrandHACCO2Val),
-                              new TrandViewModel(Resources.Plot_PreheaterDutyCycleTitle, ParameterNames.H2O2_Preheater_Advance_Value, ToColor(0x33CCCC), CitizenId.TrandPreheaterDutyCycle),
-                              new TrandViewModel(bypassFTitle, ParameterNames.HALByp_F, ToColor(0x006633), CitizenId.TrandHALByp_F),
-                              new TrandViewModel(bypassRTitle, ParameterNames.HALByp_R, ToColor(0x339933), CitizenId.TrandHALByp_R),
-                              new TrandViewModel(Resources.Plot_Di1InputTitle, ParameterNames.HALDI1, ToColor(0x999900), CitizenId.TrandHALDI1),
-                              new TrandViewModel(Resources.Plot_Di2InputTitle, ParameterNames.HALDI2, ToColor(0x999999), CitizenId.TrandHALDI2),
+                              new TrendViewModel(Resources.Plot_Hrc2TemperatureTitle, ParameterNames.RamIdxT5, ToColor(0xCCCC00), CitizenId.TrandRamIdxT5, Resources.Tool_Tip_Plot_Hrc2TemperatureTitle),
+                              new TrendViewModel(Resources.Plot_T1TemperatureTitle, ParameterNames.RamIdxT1, ToColor(0xFFCC00), CitizenId.TrandRamIdxT1),
+                              new TrendViewModel(Resources.Plot_T2TemperatureTitle, ParameterNames.RamIdxT2, ToColor(0xFF9900), CitizenId.TrandRamIdxT2),
+                              new TrendViewModel(Resources.Plot_T3TemperatureTitle, ParameterNames.RamIdxT3, ToColor(0xCC6600), CitizenId.TrandRamIdxT3),
+                              new TrendViewModel(Resources.Plot_T4TemperatureTitle, ParameterNames.RamIdxT4, ToColor(0xFF3300), CitizenId.TrandRamIdxT4),
+                              new TrendViewModel(Resources.Plot_Press1InVoltTitle, ParameterNames.HALPressIN1, ToColor(0x6600CC), CitizenId.TrandHALPressIN1),
+                              new TrendViewModel(Resources.Plot_Press2InVoltTitle, ParameterNames.HALPressIN2, ToColor(0x333399), CitizenId.TrandHALPressIN2),
+                              new TrendViewModel(Resources.Plot_Fan1TahoTitle, ParameterNames.HALTaho1, ToColor(0x3300FF), CitizenId.TrandHALTaho1),
+                              new TrendViewModel(Resources.Plot_Fan2TahoTitle, ParameterNames.HALTaho2, ToColor(0x336699), CitizenId.TrandHALTaho2),
+                              new TrendViewModel(Resources.Plot_RH3CorrectedTitle, ParameterNames.HACRh3Corrected, ToColor(0x999900), CitizenId.TrandRamIdxRh3Corrected),
+                              new TrendViewModel(Resources.Plot_VOC, ParameterNames.HACVOC_Val, ToColor(0x666666), CitizenId.TrandVOC),
+                              new TrendViewModel(Resources.Plot_HAC_CO2Tltle, ParameterNames.HAC_CO2_Val, ToColor(0x000000), CitizenId.TrandHACCO2Val),
+                              new TrendViewModel(Resources.Plot_PreheaterDutyCycleTitle, ParameterNames.H2O2_Preheater_Advance_Value, ToColor(0x33CCCC), CitizenId.TrandPreheaterDutyCycle),
+                              new TrendViewModel(bypassFTitle, ParameterNames.HALByp_F, ToColor(0x006633), CitizenId.TrandHALByp_F),
+                              new TrendViewModel(bypassRTitle, ParameterNames.HALByp_R, ToColor(0x339933), CitizenId.TrandHALByp_R),
+                              new TrendViewModel(Resources.Plot_Di1InputTitle, ParameterNames.HALDI1, ToColor(0x999900), CitizenId.TrandHALDI1),
+                              new TrendViewModel(Resources.Plot_Di2InputTitle, ParameterNames.HALDI2, ToColor(0x999999), CitizenId.TrandHALDI2),
                           };
 
             var digitAxis = AxisDefine.DigitalAxis;
@@ -86,30 +86,30 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             this.axes[6] = new AxisViewModel();
             this.axes[7] = new AxisViewModel();
 
-            // Sized from trands, so each CitizenId used as an index must be below the trend count.
-            this.series = new DataSeriesViewModel[this.trands.Length];
-            this.series[(int)CitizenId.TrandHALByp_F] = new DataSeriesViewModel(this.axes[3], this.trands[(int)CitizenId.TrandHALByp_F]);
-            this.series[(int)CitizenId.TrandHALByp_R] = new DataSeriesViewModel(this.axes[3], this.trands[(int)CitizenId.TrandHALByp_R]);
-            this.series[(int)CitizenId.TrandHALDI1] = new DataSeriesViewModel(this.axes[3], this.trands[(int)CitizenId.TrandHALDI1]);
-            this.series[(int)CitizenId.TrandHALDI2] = new DataSeriesViewModel(this.axes[3], this.trands[(int)CitizenId.TrandHALDI2]);
+            // Sized from trends, so each CitizenId used as an index must be below the trend count.
+            this.series = new DataSeriesViewModel[this.trends.Length];
+            this.series[(int)CitizenId.TrandHALByp_F] = new DataSeriesViewModel(this.axes[3], this.trends[(int)CitizenId.TrandHALByp_F]);
+            this.series[(int)CitizenId.TrandHALByp_R] = new DataSeriesViewModel(this.axes[3], this.trends[(int)CitizenId.TrandHALByp_R]);
+            this.series[(int)CitizenId.TrandHALDI1] = new DataSeriesViewModel(this.axes[3], this.trends[(int)CitizenId.TrandHALDI1]);
+            this.series[(int)CitizenId.TrandHALDI2] = new DataSeriesViewModel(this.axes[3], this.trends[(int)CitizenId.TrandHALDI2]);
 
-            this.series[(int)CitizenId.TrandRamIdxT5] = new DataSeriesViewModel(this.axes[0], this.trands[(int)CitizenId.TrandRamIdxT5]);
-            this.series[(int)CitizenId.TrandRamIdxT1] = new DataSeriesViewModel(this.axes[0], this.trands[(int)CitizenId.TrandRamIdxT1]);
-            this.series[(int)CitizenId.TrandRamIdxT2] = new DataSeriesViewModel(this.axes[0], this.trands[(int)CitizenId.TrandRamIdxT2]);
-            this.series[(int)CitizenId.TrandRamIdxT3] = new DataSeriesViewModel(this.axes[0], this.trands[(int)CitizenId.TrandRamIdxT3]);
-            this.series[(int)CitizenId.TrandRamIdxT4] = new DataSeriesViewModel(this.axes[0], this.trands[(int)CitizenId.TrandRamIdxT4]);
+            this.series[(int)CitizenId.TrandRamIdxT5] = new DataSeriesViewModel(this.axes[0], this.trends[(int)CitizenId.TrandRamIdxT5]);
+            this.series[(int)CitizenId.TrandRamIdxT1] = new DataSeriesViewModel(this.axes[0], this.trends[(int)CitizenId.TrandRamIdxT1]);
+            this.series[(int)CitizenId.TrandRamIdxT2] = new DataSeriesViewModel(this.axes[0], this.trends[(int)CitizenId.TrandRamIdxT2]);
+            this.series[(int)CitizenId.TrandRamIdxT3] = new DataSeriesViewModel(this.axes[0], this.trends[(int)CitizenId.TrandRamIdxT3]);
+            this.series[(int)CitizenId.TrandRamIdxT4] = new DataSeriesViewModel(this.axes[0], this.trends[(int)CitizenId.TrandRamIdxT4]);
 
-            this.series[(int)CitizenId.TrandHALPressIN1] = new DataSeriesViewModel(this.axes[1], this.trands[(int)CitizenId.TrandHALPressIN1]);
-            this.series[(int)CitizenId.TrandHALPressIN2] = new DataSeriesViewModel(this.axes[1], this.trands[(int)CitizenId.TrandHALPressIN2]);
+            this.series[(int)CitizenId.TrandHALPressIN1] = new DataSeriesViewModel(this.axes[1], this.trends[(int)CitizenId.TrandHALPressIN1]);
+            this.series[(int)CitizenId.TrandHALPressIN2] = new DataSeriesViewModel(this.axes[1], this.trends[(int)CitizenId.TrandHALPressIN2]);
 
-            this.series[(int)CitizenId.TrandHALTaho1] = new DataSeriesViewModel(this.axes[4], this.trands[(int)CitizenId.TrandHALTaho1]);
-            this.series[(int)CitizenId.TrandHALTaho2] = new DataSeriesViewModel(this.axes[4], this.trands[(int)CitizenId.TrandHALTaho2]);
+            this.series[(int)CitizenId.TrandHALTaho1] = new DataSeriesViewModel(this.axes[4], this.trends[(int)CitizenId.TrandHALTaho1]);
+            this.series[(int)CitizenId.TrandHALTaho2] = new DataSeriesViewModel(this.axes[4], this.trends[(int)CitizenId.TrandHALTaho2]);
 
             // Humidity shares an axis with preheater duty, and VOC shares one with CO2.
-            this.series[(int)CitizenId.TrandRamIdxRh3Corrected] = new DataSeriesViewModel(this.axes[6], this.trands[(int)CitizenId.TrandRamIdxRh3Corrected]);
-            this.series[(int)CitizenId.TrandVOC] = new DataSeriesViewModel(this.axes[7], this.trands[(int)CitizenId.TrandVOC]);
-            this.series[(int)CitizenId.TrandHACCO2Val] = new DataSeriesViewModel(this.axes[7], this.trands[(int)CitizenId.TrandHACCO2Val]);
-            this.series[(int)CitizenId.TrandPreheaterDutyCycle] = new DataSeriesViewModel(this.axes[6], this.trands[(int)CitizenId.TrandPreheaterDutyCycle]);
+            this.series[(int)CitizenId.TrandRamIdxRh3Corrected] = new DataSeriesViewModel(this.axes[6], this.trends[(int)CitizenId.TrandRamIdxRh3Corrected]);
+            this.series[(int)CitizenId.TrandVOC] = new DataSeriesViewModel(this.axes[7], this.trends[(int)CitizenId.TrandVOC]);
+            this.series[(int)CitizenId.TrandHACCO2Val] = new DataSeriesViewModel(this.axes[7], this.trends[(int)CitizenId.TrandHACCO2Val]);
+            this.series[(int)CitizenId.TrandPreheaterDutyCycle] = new DataSeriesViewModel(this.axes[6], this.trends[(int)CitizenId.TrandPreheaterDutyCycle]);
         }
 
         /// <summary>
@@ -183,9 +183,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             get { return this.series; }
         }
 
-        public IEnumerable<TrandViewModel> Trends
+        public IEnumerable<TrendViewModel> Trends
         {
-            get { return this.trands; }
+            get { return this.trends; }
         }
 
         /// <summary>

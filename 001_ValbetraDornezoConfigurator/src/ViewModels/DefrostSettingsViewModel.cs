@@ -9,7 +9,7 @@ using Unity;
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {
     /// <summary>
-    /// Settings page for the defrost limits; the same six parameters are listed in GetDependending,
+    /// Settings page for the defrost limits; the same six parameters are listed in GetDepending,
     /// subscribed in SetDepending and written in GetRtdbData, so all three must change together.
     /// </summary>
     public class DefrostSettingsViewModel: SettingPartViewModel, IRtdbDependent, IRtdbUpdates
@@ -89,7 +89,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// <summary>
         /// Parameters this page must be refreshed from; the order matches GetRtdbData.
         /// </summary>
-        public IEnumerable<ParameterNames> GetDependending()
+        public IEnumerable<ParameterNames> GetDepending()
         {
             return new[]
             {
@@ -103,7 +103,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         }
 
         /// <summary>
-        /// Yields in the same order as GetDependending; the casts pick which ToRaw overload encodes
+        /// Yields in the same order as GetDepending; the casts pick which ToRaw overload encodes
         /// each value.
         /// </summary>
         public IEnumerable<ParameterRawData> GetRtdbData()

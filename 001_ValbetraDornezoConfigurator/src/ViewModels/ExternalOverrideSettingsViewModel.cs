@@ -70,7 +70,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             };
         }
 
-        public IEnumerable<ParameterNames> GetDependending()
+        public IEnumerable<ParameterNames> GetDepending()
         {
             yield return ParameterNames.OpenDOor1UsageMode;
             yield return ParameterNames.OpenDOor2UsageMode;

@@ -23,7 +23,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         Visibility ShowUpdate { set; }
 
-        Visibility ShowProgresValue { set; }
+        Visibility ShowProgressValue { set; }
 
         void Combo_SelectedLanguage(object sender, SelectionChangedEventArgs args);
 
@@ -35,7 +35,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         string Password { set; }
 
         /// <summary>The account the password opens, or null for a wrong password.</summary>
-        Account GetAccont();
+        Account GetAccount();
     }
 
     public interface IGeneralInformationViewModel

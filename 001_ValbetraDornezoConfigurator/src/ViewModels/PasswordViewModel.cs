@@ -19,7 +19,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         public string Password { get; set; }
 
-        public Account GetAccont()
+        public Account GetAccount()
         {
             if (string.IsNullOrEmpty(Password))
             {

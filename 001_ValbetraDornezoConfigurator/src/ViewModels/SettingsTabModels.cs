@@ -51,9 +51,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         public bool IsEnabled { get { return isEnabled; } set { isEnabled = value; RaisePropertyChanged("IsEnabled"); } }
     }
 
-    public class ValuveSettingViewModel : ViewModelLocal
+    public class ValueSettingViewModel : ViewModelLocal
     {
-        public ValuveSettingViewModel()
+        public ValueSettingViewModel()
         {
             ValueFormat = "0";
         }
@@ -174,7 +174,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         { }
 
         private readonly ResetSettingsAvailable rsa;
-        internal ResetSettingsAvailable ResetAvialable { get { return rsa; } }
+        internal ResetSettingsAvailable ResetAvailable { get { return rsa; } }
 
         private static string GetTitle(CitizenId id)
         {

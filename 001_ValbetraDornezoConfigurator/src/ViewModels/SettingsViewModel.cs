@@ -13,7 +13,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
     {
         public SettingsViewModel()
         {
-            NightMode = new NightModeViewModal();
+            NightMode = new NightModeViewModel();
             Defrost = new DefrostSettingsViewModel();
             ExternalOverride = new ExternalOverrideSettingsViewModel();
             Parts = new SettingPartViewModel[] { NightMode, Defrost, ExternalOverride };
@@ -28,7 +28,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// <summary>Asks for the unit's values to be shown again on every page.</summary>
         public event Action ReadRequest;
 
-        public NightModeViewModal NightMode { get; }
+        public NightModeViewModel NightMode { get; }
 
         public DefrostSettingsViewModel Defrost { get; }
 

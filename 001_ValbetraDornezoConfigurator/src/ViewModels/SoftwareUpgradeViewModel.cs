@@ -44,8 +44,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private readonly ISystemSettings systemSettings;
         private readonly IGeneralInformationViewModel generalInformationViewModel;
         private readonly RealTimeDataBase rtdb;
-        private ParameterRawData[] paramistaller;
-        private List<ParameterRawData> paramistallerfull;
+        private ParameterRawData[] paramInstaller;
+        private List<ParameterRawData> paramInstallerFull;
         private bool isUpdate = true;
         private List<string> updateLog = new List<string>();
         private string updatestatus = "";
@@ -274,16 +274,16 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 XmlRtdbHandler xmlRtdbHandler = new XmlRtdbHandler();
                 var res = xmlRtdbHandler.Import(doc);
                 IEnumerable<IRtdbRow> rows = rtdb.GetBuffer();
-                paramistaller = xmlRtdbHandler.OnlyWritable(res, rtdbConfig);
-                if (paramistaller != null)
+                paramInstaller = xmlRtdbHandler.OnlyWritable(res, rtdbConfig);
+                if (paramInstaller != null)
                 {
-                    paramistallerfull = new List<ParameterRawData>();
+                    paramInstallerFull = new List<ParameterRawData>();
                     foreach (IRtdbRow row in rows)
                     {
                         if (row.Config.Access == ParameterAccess.ReadWrite)
                         {
-                            if (paramistaller.ToList<ParameterRawData>().FindIndex(x => x.Name == row.Name) != -1)
-                                paramistallerfull.Add(new ParameterRawData(row.Name, RtdbDataConverter.ToRaw(row)));
+                            if (paramInstaller.ToList<ParameterRawData>().FindIndex(x => x.Name == row.Name) != -1)
+                                paramInstallerFull.Add(new ParameterRawData(row.Name, RtdbDataConverter.ToRaw(row)));
                         }
                     }
                 }
@@ -330,7 +330,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         public void ImportInstallerFull()
         {
-            RaiseWriteRequest(paramistallerfull.ToArray());
+            RaiseWriteRequest(paramInstallerFull.ToArray());
             AddRecord(Resources.UpdateFW_Step_UploadRDTB);
             Thread.Sleep(5000);
             UInt32 rebit = 0x18;

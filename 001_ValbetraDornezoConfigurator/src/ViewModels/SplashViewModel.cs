@@ -35,8 +35,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private readonly ISystemSettings systemSettings;
         private bool downloaderror = false;
         private string status = "";
-        private int progresValue;
-        private Visibility showprogresValue = Visibility.Hidden;
+        private int progressValue;
+        private Visibility showProgressValue = Visibility.Hidden;
         private Visibility showupdate = Visibility.Hidden;
         public SplashViewModel(IDeviceRunner runner)
         {
@@ -168,7 +168,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             bool? result = window.ShowDialog();
             if (result != null && result.Value)
             {
-                Account curAccount = viewmodel.GetAccont();
+                Account curAccount = viewmodel.GetAccount();
                 StartWork(AppWorkMode.Board, curAccount, boardToUse);
             }
         }
@@ -202,7 +202,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             if (result != null && result.Value)
             {
                 systemSettings.IsDemoSettings = true;
-                Account curAccount = viewmodel.GetAccont();
+                Account curAccount = viewmodel.GetAccount();
                 StartWork(AppWorkMode.Demo, curAccount, null);
             }
         }
@@ -277,7 +277,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         }
         private void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            ProgresValue = e.ProgressPercentage;
+            ProgressValue = e.ProgressPercentage;
         }
         private async void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
@@ -291,8 +291,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             string installerpath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Zalbelix";
             try
             {
-                ProgresValue = 100;
-                ShowProgresValue = Visibility.Collapsed;
+                ProgressValue = 100;
+                ShowProgressValue = Visibility.Collapsed;
                 Unzip un = new Unzip(installerpath + "\\ZalbelixControl.Setup.zip");
                 un.ExtractToDirectory(installerpath);
                 await Task.Delay(1000);
@@ -323,10 +323,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 MessageBox.Show("Update failed. We recommend that you update manually.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
-        public int ProgresValue
+        public int ProgressValue
         {
-            set { progresValue = value; RaisePropertyChanged("ProgresValue"); }
-            get { return progresValue; }
+            set { progressValue = value; RaisePropertyChanged("ProgressValue"); }
+            get { return progressValue; }
         }
 
         public string Status
@@ -335,10 +335,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             get { return status; }
         }
 
-        public Visibility ShowProgresValue
+        public Visibility ShowProgressValue
         {
-            set { showprogresValue = value; RaisePropertyChanged("ShowProgresValue"); }
-            get { return showprogresValue; }
+            set { showProgressValue = value; RaisePropertyChanged("ShowProgressValue"); }
+            get { return showProgressValue; }
         }
 
         public Visibility ShowUpdate

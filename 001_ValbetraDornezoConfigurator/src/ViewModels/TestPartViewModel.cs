@@ -39,7 +39,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         {
         }
 
-        internal ResetSettingsAvailable ResetAvialable => rsa;
+        internal ResetSettingsAvailable ResetAvailable => rsa;
         public string Title => ttl;
 
         private static string GetTitle(CitizenId id)

@@ -41,7 +41,7 @@ namespace Valbetra.Dornezo.Rtdb.Logs
     }
 
     /// <summary>A temperature sensor's state, plotted on the error axis.</summary>
-    public enum TepmeratureErrors
+    public enum TemperatureErrors
     {
         NoError,
         ShortCircuit,

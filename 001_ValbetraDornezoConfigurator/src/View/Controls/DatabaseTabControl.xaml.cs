@@ -97,8 +97,8 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
 
             // '@' separates alternatives. "fan@temp" keeps names containing FAN or TEMP, ignoring
             // case. Empty pieces are skipped, so "@" alone matches nothing.
-            var splitterdRequest = filter.Split(new[] { '@' });
-            foreach (var request in splitterdRequest)
+            var splitRequest = filter.Split(new[] { '@' });
+            foreach (var request in splitRequest)
             {
                 if (string.IsNullOrEmpty(request))
                 {

@@ -22,7 +22,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         private BackgroundWorker updaterworker;
         private SoftwareUpgradeViewModel suvm;
         private Messages restartapp;
-        private bool ResultUpadte;
+        private bool ResultUpdate;
         /// <summary>
         /// Set true by every SetStepView call; only the step countdown in TimerTick, a found drive
         /// in CopyBinary, or the catch there clear it. The worker polls it every 500 ms to hold
@@ -68,7 +68,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         /// worker starts right away. RunWorkerAsync throws if the worker is still busy from an
         /// earlier click.
         /// </summary>
-        private void Updtate_Click(object sender, RoutedEventArgs e)
+        private void Update_Click(object sender, RoutedEventArgs e)
         {
             suvm = (DataContext as SoftwareUpgradeViewModel);
             suvm.UpdateChanging(true);
@@ -93,9 +93,9 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
 
                 // CopyBinary returns true only after the unit has taken the file, gone through the
                 // power cycle and the update wait. Settings are restored only in that case.
-                ResultUpadte = CopyBinary();
+                ResultUpdate = CopyBinary();
                 while (WaitNextStep) { Thread.Sleep(500); }
-                if (ResultUpadte)
+                if (ResultUpdate)
                 {
                     // Polls once per second with no time limit and always sleeps at least once.
                     // Nothing below runs until the unit reports connected again.
@@ -120,7 +120,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         /// </summary>
         private void MainworkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (ResultUpadte && e.Error == null)
+            if (ResultUpdate && e.Error == null)
                 System.Windows.MessageBox.Show(Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_UpdateOK, Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_Title);
             else
                 System.Windows.MessageBox.Show(Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_UpdateError, Valbetra.Dornezo.Configurator.Properties.Resources.UpdateFW_Title);
@@ -231,7 +231,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         /// </summary>
         private DriveInfo WaitDrive(bool bNeedTimeOut)
         {
-            int timerMiliseconds = 140000;
+            int timerMilliseconds = 140000;
             Stopwatch pStopWatchTime = new Stopwatch();
 
             DriveInfo pDriveInfo = null;
@@ -255,7 +255,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                         suvm.AddRecord(Properties.Resources.UpdateFW_Step_DriveWaiting);
                     }
 
-                    if (pStopWatchTime.ElapsedMilliseconds >= timerMiliseconds)
+                    if (pStopWatchTime.ElapsedMilliseconds >= timerMilliseconds)
                     {
                         if (bNeedTimeOut)
                         {
@@ -275,7 +275,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         /// </summary>
         private DriveInfo WaitDriveOff(bool bNeedTimeOut)
         {
-            int timerMiliseconds = 80000;
+            int timerMilliseconds = 80000;
             Stopwatch pStopWatchTime = new Stopwatch();
 
             DriveInfo pDriveInfo = null;
@@ -289,7 +289,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                         break;
                     else
                         System.Threading.Thread.Sleep(1000);
-                    if (pStopWatchTime.ElapsedMilliseconds >= timerMiliseconds)
+                    if (pStopWatchTime.ElapsedMilliseconds >= timerMilliseconds)
                         if (bNeedTimeOut)
                             break;
                 }

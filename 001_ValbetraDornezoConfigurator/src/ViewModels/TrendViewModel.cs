@@ -5,11 +5,11 @@ using Valbetra.Dornezo.Rtdb;
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {
     /// <summary>One trend of the plot: its title, colour, and whether it is shown.</summary>
-    public class TrandViewModel : CitizenViewModel
+    public class TrendViewModel : CitizenViewModel
     {
         private bool isVisible = true;
 
-        public TrandViewModel(string title, ParameterNames parameter, Color color, CitizenId id, string toolTip = null)
+        public TrendViewModel(string title, ParameterNames parameter, Color color, CitizenId id, string toolTip = null)
             : base(id)
         {
             Title = title;

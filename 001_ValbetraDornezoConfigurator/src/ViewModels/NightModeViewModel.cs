@@ -15,10 +15,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
     /// Mirrors the night-mode flag and the start and end times of the unit. It reads them from
     /// parameter change events and writes them back as raw parameter values.
     /// </summary>
-    public class NightModeViewModal : SettingPartViewModel, IRtdbDependent, IRtdbUpdates
+    public class NightModeViewModel : SettingPartViewModel, IRtdbDependent, IRtdbUpdates
     {
 		private readonly ISystemSettings systemSettings;
-        public NightModeViewModal() : base(CitizenId.SettingNightMode, ResetSettingsAvailable.Allowed)
+        public NightModeViewModel() : base(CitizenId.SettingNightMode, ResetSettingsAvailable.Allowed)
         {
 			// Settings come from the shared Unity container, so ISystemSettings must be registered
 			// before this page is created.
@@ -108,7 +108,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// <summary>
         /// These must match the parameters subscribed in SetDepending and written in GetRtdbData.
         /// </summary>
-        public IEnumerable<ParameterNames> GetDependending()
+        public IEnumerable<ParameterNames> GetDepending()
         {
             return new ParameterNames[]
             {
