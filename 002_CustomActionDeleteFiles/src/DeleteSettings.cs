@@ -26,7 +26,7 @@ namespace CustomActionDeleteFiles
                     {
                         // Matching is a substring test on the full path, so any file whose path
                         // merely contains a listed name is kept.
-                        if (!newfiles.ToList().Any(x => file.Contains(x)))
+                        if (!newfiles.Any(x => file.Contains(x)))
                         {
                             // Directory.GetFiles returns full paths, and Path.Combine returns the
                             // second argument unchanged when it is rooted.

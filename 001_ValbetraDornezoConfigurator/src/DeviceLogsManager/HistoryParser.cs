@@ -55,8 +55,8 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 				// Each record takes entrySize + 2 words: two timestamp words followed by the
 				// payload. For example, with entrySize 17 and 192 words, (192 - 2) / 19 gives 10
 				// records; any leftover words at the end are ignored.
-				var e = (inputBuffer.Length - 2) / (entrySize + 2);
-				for (var i = 0; i < e; i++)
+				var recordCount = (inputBuffer.Length - 2) / (entrySize + 2);
+				for (var i = 0; i < recordCount; i++)
 				{
 					// The first record begins right after the two header words, at index 2.
 					var startIdx = 2 + (i * (entrySize + 2));
@@ -87,7 +87,6 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 					
 					if (unixTime32 > currentTime)
 					{
-						unixTime32 = unixTimeHi | unixTime;
 						continue;
 					}
 
@@ -153,7 +152,7 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 			// Converts raw register values into typed parameters. Bypass, digital inputs,
 			// humidity, VOC, CO2 and preheater duty are read as unsigned integers; temperatures,
 			// pressures and fan speeds are read as floats.
-			HistoryLogEntry entry = new HistoryLogEntry(DateTimeConverter.UnixTimeStampToDateTime(timeStamp))
+			return new HistoryLogEntry(DateTimeConverter.UnixTimeStampToDateTime(timeStamp))
 			{
 				HALByp_F = new UIntParam(prmHALBypF, ParameterNames.HALByp_F),
 				HALByp_R = new UIntParam(prmHALBypR, ParameterNames.HALByp_R),
@@ -175,8 +174,6 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 				HACCO2Val = new UIntParam(prmHACCO2Val, ParameterNames.HACCO2Val),
 				PreheaterDutyCycle = new UIntParam(prmPreheaterDutyCycle, ParameterNames.PreheaterDutyCycle)
 			};
-
-			return entry;
 		}
 
 		/// <summary>
@@ -201,7 +198,7 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 			ushort prmHACCO2Val,
 			ushort prmPreheaterDutyCycle)
 		{
-			HistoryLogEntry entry = new HistoryLogEntry(DateTimeConverter.UnixTimeStampToDateTime(timeStamp))
+			return new HistoryLogEntry(DateTimeConverter.UnixTimeStampToDateTime(timeStamp))
 			{
 				HALByp_F = new UIntParam(prmHalBypF, ParameterNames.HALByp_F),
 				HALByp_R = new UIntParam(prmHalBypR, ParameterNames.HALByp_R),
@@ -223,8 +220,6 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 				HACCO2Val = new UIntParam(prmHACCO2Val, ParameterNames.HACCO2Val),
 				PreheaterDutyCycle = new UIntParam(prmPreheaterDutyCycle, ParameterNames.PreheaterDutyCycle)
 			};
-
-			return entry;
 		}
 		/// <summary>
 		/// Overload that takes temperatures and corrected humidity as doubles, while the other
@@ -249,7 +244,7 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 			ushort prmHACCO2Val,
 			ushort prmPreheaterDutyCycle)
 		{
-			HistoryLogEntry entry = new HistoryLogEntry(DateTimeConverter.UnixTimeStampToDateTime(timeStamp))
+			return new HistoryLogEntry(DateTimeConverter.UnixTimeStampToDateTime(timeStamp))
 			{
 				HALByp_F = new UIntParam(prmHalBypF, ParameterNames.HALByp_F),
 				HALByp_R = new UIntParam(prmHalBypR, ParameterNames.HALByp_R),
@@ -271,8 +266,6 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 				HACCO2Val = new UIntParam(prmHACCO2Val, ParameterNames.HACCO2Val),
 				PreheaterDutyCycle = new UIntParam(prmPreheaterDutyCycle, ParameterNames.PreheaterDutyCycle)
 			};
-
-			return entry;
 		}
 	}
 }

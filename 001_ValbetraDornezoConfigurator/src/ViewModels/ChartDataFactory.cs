@@ -94,7 +94,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// </summary>
         internal static ChartDataModel CreateRandomData()
         {
-            var model = new ChartDataModel
+            return new ChartDataModel
                         {
                             TimeStamp = DateTime.Now,
 
@@ -120,7 +120,6 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             HACCO2Val = random.NextDouble() * 1000,
                             PreheaterDutyCycle = random.NextDouble() * 10000,
                         };
-            return model;
         }
 
         /// <summary>
@@ -134,7 +133,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 throw new ArgumentNullException("entry");
             }
 
-            var cdm = new ChartDataModel
+            return new ChartDataModel
                       {
                           TimeStamp = entry.TimeStamp,
                           HALByp_F = ConvertToBool(entry.HALByp_F),
@@ -156,7 +155,6 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                           HACCO2Val = entry.HACCO2Val == null ? 0 : entry.HACCO2Val.Value,
                           PreheaterDutyCycle = entry.PreheaterDutyCycle == null ? 0 : entry.PreheaterDutyCycle.Value,
                       };
-            return cdm;
         }
 
         /// <summary>
@@ -198,8 +196,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         }
 
         /// <summary>
-        /// Clamped to 0..MaxVolt; a 4.1 V reading plots as 3.3. The lower bound is a literal 0,
-        /// which matches MinVolt.
+        /// Clamped to MinVolt..MaxVolt; a 4.1 V reading plots as 3.3.
         /// </summary>
         public static double ConvertToVoltage(FloatParam prm)
         {
@@ -210,9 +207,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 return MaxVolt;
             }
 
-            if (value < 0)
+            if (value < MinVolt)
             {
-                return 0;
+                return MinVolt;
             }
 
             return value;

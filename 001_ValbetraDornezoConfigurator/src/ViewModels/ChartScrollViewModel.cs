@@ -8,7 +8,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
     /// </summary>
     public class ChartScrollViewModel : ViewModelLocal
     {
-        private const int PageSize = 20;
+        public const int PageSize = 20;
         private int maximum;
         private int position;
 

@@ -118,8 +118,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// </summary>
         void ScrollVmSlide(int part)
         {
-            var begin = part * 20;
-            var end = begin + 20;
+            var begin = part * ChartScrollViewModel.PageSize;
+            var end = begin + ChartScrollViewModel.PageSize;
             if (this.source.Count > begin)
             {
                 this.BeginPartTimeStamp = this.source[begin].TimeStampValue.ToString("yyyy.MM.dd HH:mm:ss");
@@ -151,8 +151,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         {
             // Cleared first so points from the previous page never stay on the chart.
             this.graphs.Clear();
-            var begin = part * 20;
-            var until = begin + 20 + 1;
+            var begin = part * ChartScrollViewModel.PageSize;
+            var until = begin + ChartScrollViewModel.PageSize + 1;
             for (var i = begin; i < until; i++)
             {
                 if (this.source.Count > i)
@@ -245,8 +245,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         {
             // Splits 0xRRGGBB into its channels with full opacity; any high byte is dropped by the
             // byte casts.
-            var color = Color.FromArgb(255, (byte)(iCol >> 16), (byte)(iCol >> 8), (byte)(iCol));
-            return color;
+            return Color.FromArgb(255, (byte)(iCol >> 16), (byte)(iCol >> 8), (byte)(iCol));
         }
     }
 }

@@ -131,13 +131,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         public UInt32 GetValue()
         {
-            Byte tmp = Convert.ToByte(data0);
-            Byte tmp1 = Convert.ToByte(data1);
-            Byte tmp2 = Convert.ToByte(data2);
-            Byte tmp3 = Convert.ToByte(data3);
-
-
-            return (UInt32)(tmp << 24) | (UInt32)(tmp1 << 16) | (UInt32)(tmp2 << 8) | (UInt32)(tmp3);
+            return (UInt32)(data0 << 24) | (UInt32)(data1 << 16) | (UInt32)(data2 << 8) | data3;
         }
 
         /// <summary>
@@ -236,20 +230,13 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         public Pair<UInt32, UInt32> GetValue()
         {
-            Byte tmp = Convert.ToByte(data0);
-            Byte tmp1 = Convert.ToByte(data1);
-            Byte tmp2 = Convert.ToByte(data2);
-            Byte tmp3 = Convert.ToByte(data3);
-            Byte tmp4 = Convert.ToByte(data4);
-            Byte tmp5 = Convert.ToByte(data5);
-
             // The six bytes are split across two words. First holds only Data0 and Data1 in its
             // low 16 bits. Second holds Data2..Data5 big-endian. For example, 00:1A:2B:3C:4D:5E
             // gives First = 0x001A and Second = 0x2B3C4D5E.
             return new Pair<UInt32, UInt32>
             {
-                First = (uint) (tmp << 8) | tmp1,
-                Second = (uint) (tmp2 << 24) | (uint) (tmp3 << 16) | (uint) (tmp4 << 8) | tmp5
+                First = (uint) (data0 << 8) | data1,
+                Second = (uint) (data2 << 24) | (uint) (data3 << 16) | (uint) (data4 << 8) | data5
             };
         }
 

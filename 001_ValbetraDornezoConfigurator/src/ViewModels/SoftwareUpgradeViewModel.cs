@@ -226,7 +226,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             {
                                 foreach (Match curmatch in matches)
                                 {
-                                    string curversion = curmatch.Value.ToString().Substring(26);
+                                    string curversion = curmatch.Value.Substring(26);
                                     uint version = uint.Parse(curversion.Replace(".", ""), System.Globalization.NumberStyles.HexNumber);
                                     if (version > uintmaxversion)
                                     {

@@ -308,9 +308,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 ProcessStartInfo Info = new ProcessStartInfo();
                 Info.CreateNoWindow = false;
                 Info.UseShellExecute = false;
-                string command;
-                command = "";
-                Info.Arguments = command;
+                Info.Arguments = "";
                 Info.FileName = installerpath + "\\setup.exe";
                 Process.Start(Info);
                 Application.Current.Dispatcher.Invoke(new Action(() =>

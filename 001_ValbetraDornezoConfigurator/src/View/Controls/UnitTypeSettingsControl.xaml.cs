@@ -46,9 +46,8 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
 
         public void UnitTypeSettingsControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var NewValue = e.NewValue;
             // Showing the control re-arms the confirmation and hiding it disarms it.
-            if ((bool)NewValue == true)
+            if ((bool)e.NewValue == true)
             {
                 bTextch = true;
             }
